@@ -1,0 +1,717 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
+{
+	[SerializeField]
+	private RectTransform contentRect;
+
+	[SerializeField]
+	private GUIBoxRaycaster charBoxLink;
+
+	[SerializeField]
+	private Button playBtn;
+
+	[SerializeField]
+	private Button unlockBtn;
+
+	[SerializeField]
+	private Button repaintBtn;
+
+	[SerializeField]
+	private Button options;
+
+	[SerializeField]
+	private Transform firstLaunchRoot;
+
+	[SerializeField]
+	private Image newJellyAvailable;
+
+	[SerializeField]
+	private List<GameObject> hideOnUnlocked;
+
+	[SerializeField]
+	private List<GameObject> hideOnLocked;
+
+	[SerializeField]
+	private RectTransform noMoneyShakeRoot;
+
+	[SerializeField]
+	private Image muteImage;
+
+	[SerializeField]
+	private Sprite offImage;
+
+	[SerializeField]
+	private Sprite onImage;
+
+	[SerializeField]
+	private Button muteAll;
+
+	[SerializeField]
+	private Button rateUs;
+
+	[SerializeField]
+	private Button leaderboards;
+
+	private Transform moveRoot;
+
+	private int sizePerUnit = 300;
+
+	private float offset = 3f;
+
+	private int selectedIndex;
+
+	private bool CanSwipe;
+
+	public static bool DragInProgress;
+
+	private Vector3 MainPos
+	{
+		get
+		{
+			return Vector3.up * 3.45f;
+		}
+	}
+
+	private List<GUIBoxRaycaster> boxes = new List<GUIBoxRaycaster>();
+
+	private List<Transform> transforms = new List<Transform>();
+
+	private List<JellyMesh> chars = new List<JellyMesh>();
+
+	private List<CharId> charsId = new List<CharId>();
+
+	private bool isCurrentUnLocked = false;
+
+	private Character cachedCharacter;
+
+	private bool IsCurrentUnLocked
+	{
+		get
+		{
+			return isCurrentUnLocked;
+		}
+		set
+		{
+			if (isCurrentUnLocked != value)
+			{
+				isCurrentUnLocked = value;
+				for (int i = 0; i < hideOnUnlocked.Count; i++)
+				{
+					GameObject gameObject = hideOnUnlocked[i];
+					gameObject.SetActive(!isCurrentUnLocked);
+				}
+				for (int j = 0; j < hideOnLocked.Count; j++)
+				{
+					GameObject gameObject2 = hideOnLocked[j];
+					gameObject2.SetActive(isCurrentUnLocked);
+				}
+			}
+		}
+	}
+
+	private Character CachedCharacter
+	{
+		get
+		{
+			if (cachedCharacter == null)
+			{
+				cachedCharacter = MonoBehaviourSingleton<Character>.Instance;
+			}
+			return cachedCharacter;
+		}
+	}
+
+	protected override void OnEnable()
+	{
+		base.OnEnable();
+		GUIScreenManager.OnForceScreenChanged += GUIScreenManager_OnForceScreenChanged;
+		GUIBoxRaycaster.OnCharClicked += GUIBoxRaycaster_OnCharClicked;
+		SoundManager.OnMusicOn += SoundManager_SoundMusic;
+		SoundManager.OnSoundOn += SoundManager_SoundMusic;
+		GUIPopupManager.OnPopupClosed += GUIPopupManager_OnPopupClosed;
+		playBtn.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				MonoBehaviourSingleton<GameAnalyticsManager>.Instance.LogEvent("PlayClick");
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId = charsId[selectedIndex];
+				SetSelectedCharacter();
+				MonoBehaviourSingleton<GUIScreenManager>.Instance.ShowScreenWithId(ScreenId.Game);
+			}
+		});
+		unlockBtn.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				UnlockButtonClick();
+			}
+		});
+		repaintBtn.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId = charsId[selectedIndex];
+				MonoBehaviourSingleton<GUIScreenManager>.Instance.ForceShowScreen(ScreenId.CharRepaint);
+			}
+		});
+		options.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				EnableBoxesOnCharacters(false);
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				MonoBehaviourSingleton<GUIPopupManager>.Instance.ShowPopupWithId(PopupId.Options);
+			}
+		});
+		muteAll.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				if (SoundManager.IsSoundOn || SoundManager.IsMusicOn)
+				{
+					SoundManager.IsSoundOn = false;
+					SoundManager.IsMusicOn = false;
+					muteImage.sprite = offImage;
+				}
+				else
+				{
+					SoundManager.IsSoundOn = true;
+					SoundManager.IsMusicOn = true;
+					muteImage.sprite = onImage;
+				}
+			}
+		});
+		rateUs.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				MonoBehaviourSingleton<GCManager>.Instance.RateUs();
+			}
+		});
+		leaderboards.onClick.AddListener(delegate
+		{
+			if (CanSwipe)
+			{
+				MonoBehaviourSingleton<SoundManager>.Instance.PlayButtonClick();
+				MonoBehaviourSingleton<GCManager>.Instance.ShowLeaderBoards();
+			}
+		});
+	}
+
+	protected override void OnDisable()
+	{
+		base.OnDisable();
+		playBtn.onClick.RemoveAllListeners();
+		unlockBtn.onClick.RemoveAllListeners();
+		repaintBtn.onClick.RemoveAllListeners();
+		options.onClick.RemoveAllListeners();
+		muteAll.onClick.RemoveAllListeners();
+		rateUs.onClick.RemoveAllListeners();
+		leaderboards.onClick.RemoveAllListeners();
+		GUIScreenManager.OnForceScreenChanged -= GUIScreenManager_OnForceScreenChanged;
+		GUIBoxRaycaster.OnCharClicked -= GUIBoxRaycaster_OnCharClicked;
+		SoundManager.OnMusicOn -= SoundManager_SoundMusic;
+		SoundManager.OnSoundOn -= SoundManager_SoundMusic;
+		GUIPopupManager.OnPopupClosed -= GUIPopupManager_OnPopupClosed;
+	}
+
+	public void OnScrollDrag()
+	{
+		if (!CanSwipe)
+		{
+			return;
+		}
+		float x = contentRect.anchoredPosition.x / 100f;
+		if (moveRoot != null)
+		{
+			moveRoot.localPosition = new Vector3(x, 0f, 0f);
+		}
+		float num = 10f;
+		int index = 0;
+		int num2 = selectedIndex;
+		for (int i = 0; i < transforms.Count; i++)
+		{
+			Transform transform = transforms[i];
+			float num3 = Vector3.Distance(transform.position, MainPos);
+			if (num3 < num)
+			{
+				num = num3;
+				index = i;
+			}
+		}
+		NewCharSelected(index);
+		if (selectedIndex != num2)
+		{
+			MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSourcesTwo, "jellySelect", Vector3.zero);
+		}
+	}
+
+	public void OnScrollEndDrag()
+	{
+		CanSwipe = false;
+		if (moveRoot != null)
+		{
+			contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
+			LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), 0.2f).setOnComplete(delegate
+			{
+				CanSwipe = true;
+				DragInProgress = false;
+			});
+		}
+	}
+
+	public void OnScrollStartDrag()
+	{
+		DragInProgress = true;
+		CanSwipe = true;
+		LeanTween.cancel(moveRoot.gameObject);
+	}
+
+	public JellyMesh CreateNewChar(CharId forceChar)
+	{
+		CharsWithId charsWithId = null;
+		charsWithId = ((forceChar != CharId.None) ? MonoBehaviourSingleton<CharacterManager>.Instance.GetForcedCharacter(forceChar) : MonoBehaviourSingleton<CharacterManager>.Instance.GetNewCharacter());
+		if (charsWithId != null)
+		{
+			MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId = charsWithId.charId;
+			Vector3 vector = Vector3.right * 3f + transforms[transforms.Count - 1].position;
+			vector.y = 6f;
+			GameObject gameObject = UnityEngine.Object.Instantiate(charsWithId.mesh.gameObject, vector, Quaternion.identity);
+			JellyMesh component = gameObject.GetComponent<JellyMesh>();
+			component.SetPosition(vector);
+			component.SetKinematic(false);
+			charsId.Add(charsWithId.charId);
+			transforms.Add(component.CentralPoint.CachedTransform);
+			SetParents(component);
+			SetBoxStats(charsWithId.charId, vector);
+			MonoBehaviourSingleton<BonusManager>.Instance.AddCoins((forceChar != CharId.None) ? 0 : (-MonoBehaviourSingleton<CharacterManager>.Instance.CharacterCost));
+			return component;
+		}
+		return null;
+	}
+
+	public override void Show(bool immediately = false, Action action = null)
+	{
+		CheckMuteButton();
+		Vector2 anchoredPosition = contentRect.anchoredPosition;
+		anchoredPosition.x = 0f;
+		contentRect.anchoredPosition = anchoredPosition;
+		CheckNewJelly();
+		firstLaunchRoot.gameObject.SetActive(MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete);
+		if (GUIResultScreen.IsUnlockForced)
+		{
+			firstLaunchRoot.gameObject.SetActive(false);
+		}
+		MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSources, "menu_fade_in", Vector3.zero);
+		base.Show(immediately, action);
+		CachedCharacter.IsDead = false;
+		GenerateChars();
+		StartCoroutine("ParentPlatform");
+	}
+
+	public override void Hide(bool immediately = false, Action action = null)
+	{
+		MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSources, "menu_fade_out", Vector3.zero);
+		base.Hide(immediately, action);
+		DestroyChars();
+		LeanTween.cancel(newJellyAvailable.gameObject);
+	}
+
+	public override void ForceShow(bool immediately = false, Action action = null)
+	{
+		CheckMuteButton();
+		CheckNewJelly();
+		MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSources, "menu_fade_in", Vector3.zero);
+		base.ForceShow(immediately, action);
+		firstLaunchRoot.gameObject.SetActive(MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete);
+		if (GUIResultScreen.IsUnlockForced)
+		{
+			firstLaunchRoot.gameObject.SetActive(false);
+		}
+		EnableBoxesOnCharacters(true);
+	}
+
+	public override void ForceHide(bool immediately = false, Action action = null)
+	{
+		MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSources, "menu_fade_out", Vector3.zero);
+		base.ForceHide(immediately, action);
+		EnableBoxesOnCharacters(false);
+		LeanTween.cancel(newJellyAvailable.gameObject);
+	}
+
+	public CharId GetSelectedCharId()
+	{
+		return charsId[selectedIndex];
+	}
+
+	public JellyMesh GetSelectedCharRenderer()
+	{
+		return chars[selectedIndex];
+	}
+
+	private void GUIPopupManager_OnPopupClosed(PopupId obj)
+	{
+		if (obj == PopupId.Options)
+		{
+			EnableBoxesOnCharacters(true);
+		}
+	}
+
+	private void SoundManager_SoundMusic(bool obj)
+	{
+		CheckMuteButton();
+	}
+
+	private void CheckMuteButton()
+	{
+		if (SoundManager.IsSoundOn || SoundManager.IsMusicOn)
+		{
+			muteImage.sprite = onImage;
+		}
+		else
+		{
+			muteImage.sprite = offImage;
+		}
+	}
+
+	private void CheckNewJelly()
+	{
+		LeanTween.cancel(newJellyAvailable.gameObject);
+		CharacterManager instance = MonoBehaviourSingleton<CharacterManager>.Instance;
+		bool flag = MonoBehaviourSingleton<BonusManager>.Instance.Coins >= instance.CharacterCost && instance.UnlockedIds.Count < instance.GetAllCharacters().Count;
+		newJellyAvailable.gameObject.SetActive(flag);
+		if (flag)
+		{
+			newJellyAvailable.rectTransform.localScale = Vector3.one;
+			LeanTween.scale(newJellyAvailable.rectTransform, Vector3.one * 1.1f, 0.5f).setEase(LeanTweenType.easeInOutBounce).setLoopPingPong();
+		}
+	}
+
+	private void NewCharSelected(int index)
+	{
+		if (selectedIndex < chars.Count)
+		{
+			SetKinematicCurrentChar(true);
+		}
+		selectedIndex = index;
+		if (selectedIndex < chars.Count)
+		{
+			SetKinematicCurrentChar(false);
+			IsCurrentUnLocked = false;
+		}
+		else
+		{
+			IsCurrentUnLocked = true;
+		}
+	}
+
+	private void UnlockButtonClick(bool firstLaunch = false)
+	{
+		MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId = charsId[selectedIndex];
+		if (firstLaunch)
+		{
+			MonoBehaviourSingleton<GUIScreenManager>.Instance.ForceShowScreen(ScreenId.CharUnlock);
+			return;
+		}
+		ScrollToFreeSpace(delegate
+		{
+		}, 0.35f);
+		MonoBehaviourSingleton<GUIScreenManager>.Instance.ForceShowScreen(ScreenId.CharUnlock);
+	}
+
+	private int GetCharacterIndex(CharId id)
+	{
+		for (int i = 0; i < charsId.Count; i++)
+		{
+			if (charsId[i] == id)
+			{
+				return i;
+			}
+		}
+		return 0;
+	}
+
+	private void GUIBoxRaycaster_OnCharClicked(CharId obj)
+	{
+		if (CanSwipe && charsId[selectedIndex] != obj)
+		{
+			SetKinematicCurrentChar(true);
+			ScrollToChar(obj, delegate
+			{
+				NewCharSelected(GetCharacterIndex(obj));
+			}, false, 0.5f);
+		}
+	}
+
+	private void UnparentPlatform()
+	{
+		if (MonoBehaviourSingleton<PlatformManager>.Instance.GeneratedPlatforms.Count > 1)
+		{
+			Platform platform = MonoBehaviourSingleton<PlatformManager>.Instance.GeneratedPlatforms[0];
+			FirstPlatformHelper component = platform.GetComponent<FirstPlatformHelper>();
+			if (component != null)
+			{
+				for (int i = 0; i < component.Listeners.Count; i++)
+				{
+					component.Listeners[i].CachedTransform.parent = platform.CachedTransform;
+				}
+			}
+		}
+	}
+
+	private IEnumerator ParentPlatform()
+	{
+		while (MonoBehaviourSingleton<PlatformManager>.Instance.GeneratedPlatforms.Count == 0)
+		{
+			yield return null;
+		}
+		Platform platform = MonoBehaviourSingleton<PlatformManager>.Instance.GeneratedPlatforms[0];
+		FirstPlatformHelper pfh = platform.GetComponent<FirstPlatformHelper>();
+		if (pfh != null)
+		{
+			for (int i = 0; i < pfh.Listeners.Count; i++)
+			{
+				pfh.Listeners[i].CachedTransform.parent = moveRoot;
+			}
+		}
+		ScrollToChar(MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId, null, true);
+	}
+
+	private void GenerateChars()
+	{
+		CanSwipe = false;
+		List<CharsWithId> allCharacters = MonoBehaviourSingleton<CharacterManager>.Instance.GetAllCharacters();
+		List<CharId> unlockedIds = MonoBehaviourSingleton<CharacterManager>.Instance.UnlockedIds;
+		moveRoot = new GameObject().transform;
+		moveRoot.position = Vector3.zero;
+		selectedIndex = 0;
+		int num = 0;
+		for (int i = 0; i < unlockedIds.Count; i++)
+		{
+			CharsWithId charsWithId = allCharacters.Find((CharsWithId x) => x.charId == unlockedIds[i]);
+			if (charsWithId == null)
+			{
+				continue;
+			}
+			Vector3 pos = ((i == 0) ? MainPos : (Vector3.right * 3f * (float)(num + 1) + MainPos));
+			if (charsWithId.charId == MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId)
+			{
+				Transform pointParent = CachedCharacter.Mesh.PointParent;
+				JellyMesh mesh = CachedCharacter.Mesh;
+				Vector3 vector3 = (MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? pos : (Vector3.up * 15f));
+				GameObject gameObject = UnityEngine.Object.Instantiate(charsWithId.mesh.gameObject, vector3, Quaternion.identity);
+				CachedCharacter.Mesh = gameObject.GetComponent<JellyMesh>();
+				CachedCharacter.Mesh.SetPosition(vector3);
+				CachedCharacter.Mesh.SetKinematic(MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? false : true);
+				CachedCharacter.Mesh.CachedRenderer.material = MonoBehaviourSingleton<RepaintManager>.Instance.GetMaterialForCharid(charsWithId.charId);
+				charsId.Add(charsWithId.charId);
+				transforms.Add(CachedCharacter.Mesh.CentralPoint.CachedTransform);
+				SetParents(CachedCharacter.Mesh);
+				SetBoxStats(charsWithId.charId, pos);
+				UnityEngine.Object.Destroy(mesh.gameObject);
+				UnityEngine.Object.Destroy(pointParent.gameObject);
+			}
+			else
+			{
+				JellyMesh jellyMesh = UnityEngine.Object.Instantiate(charsWithId.mesh);
+				jellyMesh.CachedRenderer.material = MonoBehaviourSingleton<RepaintManager>.Instance.GetMaterialForCharid(charsWithId.charId);
+				Vector3 vector4 = pos;
+				jellyMesh.SetPosition(vector4);
+				LeanTween.delayedCall(0.1f, delegate
+				{
+					jellyMesh.SetKinematic(true);
+				});
+				charsId.Add(charsWithId.charId);
+				transforms.Add(jellyMesh.CentralPoint.CachedTransform);
+				SetParents(jellyMesh);
+				SetBoxStats(charsWithId.charId, vector4);
+			}
+			if (i > 0)
+			{
+				num++;
+			}
+		}
+		contentRect.sizeDelta = new Vector2(sizePerUnit * (chars.Count - 1), 0f);
+		CanSwipe = true;
+		if (!MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete)
+		{
+			LeanTween.delayedCall(MaxTransitionTime, delegate
+			{
+				UnlockButtonClick(true);
+			});
+		}
+		if (GUIResultScreen.IsUnlockForced)
+		{
+			LeanTween.delayedCall(MaxTransitionTime, delegate
+			{
+				UnlockButtonClick();
+			});
+		}
+	}
+
+	private void DestroyChars()
+	{
+		for (int i = 0; i < boxes.Count; i++)
+		{
+			GUIBoxRaycaster gUIBoxRaycaster = boxes[i];
+			MonoBehaviourSingleton<PoolManager>.Instance.MoveObjectToPool(charBoxLink.name, gUIBoxRaycaster);
+		}
+		JellyMesh mesh = MonoBehaviourSingleton<Character>.Instance.Mesh;
+		for (int num = chars.Count - 1; num >= 0; num--)
+		{
+			float num2 = Vector3.Distance(chars[num].CentralPoint.CachedTransform.position, mesh.CentralPoint.CachedTransform.position);
+			if (num2 < 8f)
+			{
+				ColorType colorTypeForCharId = MonoBehaviourSingleton<RepaintManager>.Instance.GetColorTypeForCharId(charsId[num]);
+				CachedCharacter.FXHelper.PlayDeathCollision(transforms[num].position, colorTypeForCharId);
+			}
+			UnityEngine.Object.Destroy(chars[num].gameObject);
+		}
+		UnparentPlatform();
+		if (moveRoot != null)
+		{
+			UnityEngine.Object.Destroy(moveRoot.gameObject);
+		}
+		charsId.Clear();
+		chars.Clear();
+		transforms.Clear();
+		boxes.Clear();
+	}
+
+	private void SetSelectedCharacter()
+	{
+		JellyMesh jellyMesh = chars[selectedIndex];
+		chars.Remove(jellyMesh);
+		charsId.Remove(charsId[selectedIndex]);
+		transforms.Remove(transforms[selectedIndex]);
+		CachedCharacter.Mesh = jellyMesh;
+		jellyMesh.CachedTransform.parent = CachedCharacter.CachedTransform;
+		jellyMesh.PointParent.parent = null;
+		for (int i = 0; i < jellyMesh.ReferencePoints.Count; i++)
+		{
+			JellyMesh.ReferencePoint referencePoint = jellyMesh.ReferencePoints[i];
+			referencePoint.Body3D.interpolation = RigidbodyInterpolation.Interpolate;
+		}
+	}
+
+	private void ScrollToChar(CharId id, Action action, bool force = false, float time = 0.2f)
+	{
+		id = ((id != CharId.None) ? id : MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId);
+		CanSwipe = false;
+		for (int i = 0; i < charsId.Count; i++)
+		{
+			if (charsId[i] == id)
+			{
+				selectedIndex = i;
+				break;
+			}
+		}
+		IsCurrentUnLocked = false;
+		SetKinematicCurrentChar(false);
+		contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
+		if (force)
+		{
+			moveRoot.position = new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f);
+			CanSwipe = true;
+			if (action != null)
+			{
+				action();
+			}
+			return;
+		}
+		LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), time);
+		lTDescr.setOnComplete(delegate
+		{
+			MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSourcesTwo, "jellySelect", Vector3.zero);
+			CanSwipe = true;
+			if (action != null)
+			{
+				action();
+			}
+		}).setEase(LeanTweenType.easeOutBack);
+	}
+
+	private void SetKinematicCurrentChar(bool isKinematic)
+	{
+		if (MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete)
+		{
+			chars[selectedIndex].SetKinematic(isKinematic);
+		}
+	}
+
+	private void ScrollToFreeSpace(Action action, float time = 0.2f)
+	{
+		CanSwipe = false;
+		selectedIndex = charsId.Count;
+		contentRect.sizeDelta = new Vector2(sizePerUnit * chars.Count, 0f);
+		contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
+		LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), time);
+		lTDescr.setOnComplete(delegate
+		{
+			CanSwipe = true;
+			if (action != null)
+			{
+				action();
+			}
+		});
+	}
+
+	private void GUIScreenManager_OnForceScreenChanged(ScreenId arg1, ScreenId arg2)
+	{
+		if (arg1 != ScreenId.CharUnlock)
+		{
+			return;
+		}
+		contentRect.sizeDelta = new Vector2(sizePerUnit * (chars.Count - 1), 0f);
+		if (GUICharUnlockScreen.IsCharBought)
+		{
+			CanSwipe = false;
+			selectedIndex = charsId.Count - 1;
+			contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
+			LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), 0.5f);
+			lTDescr.setOnComplete(delegate
+			{
+				CanSwipe = true;
+			}).setEase(LeanTweenType.easeOutBack);
+		}
+		else
+		{
+			ScrollToChar(CharId.None, null, false, 0.5f);
+		}
+		GUICharUnlockScreen.IsCharBought = false;
+	}
+
+	private void SetBoxStats(CharId id, Vector3 pos)
+	{
+		pos.y = 3.5f;
+		GUIBoxRaycaster gUIBoxRaycaster = MonoBehaviourSingleton<PoolManager>.Instance.GetObjectFromPool(charBoxLink.name, charBoxLink) as GUIBoxRaycaster;
+		gUIBoxRaycaster.CachedTransform.position = pos;
+		gUIBoxRaycaster.CachedTransform.parent = moveRoot;
+		gUIBoxRaycaster.ConnectedCharId = id;
+		boxes.Add(gUIBoxRaycaster);
+	}
+
+	private void SetParents(JellyMesh mesh)
+	{
+		chars.Add(mesh);
+		mesh.CachedTransform.parent = moveRoot;
+		mesh.PointParent.parent = moveRoot;
+	}
+
+	private void EnableBoxesOnCharacters(bool enable)
+	{
+		for (int i = 0; i < boxes.Count; i++)
+		{
+			boxes[i].gameObject.SetActive(enable);
+		}
+	}
+}
