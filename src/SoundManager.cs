@@ -182,7 +182,7 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
 		PlaySound(BtnClick, "counter", Vector3.zero);
 	}
 
-	public void PlaySound(AudioSource source, string key, Vector3 pos, bool changePosition = false)
+	public void PlaySound(AudioSource source, string key, Vector3 pos = default(Vector3), bool changePosition = false)
 	{
 		if (!IsSoundOn)
 			return;

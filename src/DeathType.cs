@@ -1,0 +1,8 @@
+/// <summary>
+/// How the character died.
+/// </summary>
+public enum DeathType
+{
+    Collision,
+    Falling
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Level difficulty, chosen by score.
+/// </summary>
+public enum Difficulty
+{
+    Easy,
+    Medium,
+    Hard
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Popup identifiers.
+/// </summary>
+public enum PopupId
+{
+    Loading,
+    Money,
+    Options
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Screen identifiers.
+/// </summary>
+public enum ScreenId
+{
+    Main,
+    Game,
+    CharSelect,
+    CharUnlock,
+    CharRepaint,
+    Result
+}
