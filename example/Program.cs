@@ -25,7 +25,7 @@ public static class Program
             if (jelly.y == 0f && platform != null && jelly.z > platform.CachedTransform.position.z + platform.MainConfig.forwardDistance / 2f - 1.5f)
             {
                 Console.WriteLine("Tap to jump, score " + Player.Instance.CurrentScore);
-                canvas.Find("Game/fullScreenButton").GetComponent<Button>().onClick.Invoke();
+                canvas.Find("Game/fullScreenButton").GetComponent<Button>().OnPointerClick(null);
             }
             Run(Frame);
         }
@@ -38,7 +38,7 @@ public static class Program
     private static void Tap(string path)
     {
         Console.WriteLine("Tap " + path);
-        canvas.Find(path).GetComponent<Button>().onClick.Invoke();
+        canvas.Find(path).GetComponent<Button>().OnPointerClick(null);
     }
 
     private static string Label(string path)

@@ -231,7 +231,6 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float time => (float)now;
         public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

@@ -9,8 +9,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     /// <summary>Base of events: listeners added at run time.</summary>
     [Serializable]
     public abstract class UnityEventBase
@@ -24,18 +22,9 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() => listeners.ToArray().Cast<UnityAction>().ToList().ForEach(l => l());
     }
 
-    /// <summary>An event with one argument.</summary>
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void Invoke(T0 arg0) => listeners.ToArray().Cast<UnityAction<T0>>().ToList().ForEach(l => l(arg0));
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -88,10 +77,9 @@ namespace UnityEngine.UI
     /// <summary>Base of interactive UI controls.</summary>
     public class Selectable : UIBehaviour
     {
-        public bool interactable = true;
     }
 
-    /// <summary>A button; a click invokes onClick while it is active, enabled and interactable.</summary>
+    /// <summary>A button; a tap invokes onClick while the button is active and enabled.</summary>
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -106,7 +94,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled && interactable) m_OnClick.Invoke();
+            if (isActiveAndEnabled) m_OnClick.Invoke();
         }
     }
 
@@ -126,7 +114,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     /// <summary>A text label.</summary>

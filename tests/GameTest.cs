@@ -61,7 +61,7 @@ public abstract class GameTest : IDisposable
 
     protected void Tap(string path, float wait = 1f)
     {
-        Canvas.Find(path).GetComponent<Button>().onClick.Invoke();
+        Canvas.Find(path).GetComponent<Button>().OnPointerClick(null);
         Run(wait);
     }
 
@@ -91,7 +91,7 @@ public abstract class GameTest : IDisposable
             Platform platform = PlatformManager.Instance.CurrentPlatform;
             if (Jelly.y == 0f && platform != null && Jelly.z > platform.CachedTransform.position.z + platform.MainConfig.forwardDistance / 2f - 1.5f)
             {
-                Canvas.Find("Game/fullScreenButton").GetComponent<Button>().onClick.Invoke();
+                Canvas.Find("Game/fullScreenButton").GetComponent<Button>().OnPointerClick(null);
             }
             EngineLoop.Frame(Frame);
         }
