@@ -225,12 +225,11 @@ namespace UnityEngine
     /// <summary>Frame time; deltaTime is scaled by timeScale.</summary>
     public static class Time
     {
-        internal static double now, unscaledNow;
+        internal static double now;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float time => (float)now;
-        public static float unscaledTime => (float)unscaledNow;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -238,13 +237,12 @@ namespace UnityEngine
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             now += deltaTime;
-            unscaledNow += dt;
             frameCount++;
         }
 
         internal static void Reset()
         {
-            now = unscaledNow = deltaTime = unscaledDeltaTime = 0;
+            now = deltaTime = unscaledDeltaTime = 0;
             timeScale = 1f;
         }
     }

@@ -21,27 +21,6 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
     }
 
-    /// <summary>Inspector header.</summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-
-    /// <summary>Inspector tooltip.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-
-    /// <summary>Inspector spacing.</summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class SpaceAttribute : Attribute
-    {
-        public SpaceAttribute(float height = 8) { }
-    }
-
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
@@ -252,7 +231,7 @@ namespace UnityEngine
         public bool isKinematic;
         public float drag;
         public RigidbodyInterpolation interpolation;
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
     }
 
     /// <summary>A collider.</summary>
