@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Coins: the saved balance, and the coins put ahead of the jelly during a run.
+/// Coins: the saved balance, and the coins put ahead of the jelly during a run on a shown side, carried with it;
+/// coins the jelly has passed go back to the pool.
 /// </summary>
 public class BonusManager : MonoBehaviourSingleton<BonusManager>
 {
@@ -63,10 +64,20 @@ public class BonusManager : MonoBehaviourSingleton<BonusManager>
         {
             return;
         }
+        float passed = pm.CurrentPlatform.CachedTransform.position.z - pm.CurrentPlatform.MainConfig.forwardDistance / 2f;
+        for (int i = coins.Count - 1; i >= 0; i--)
+        {
+            if (coins[i].CachedTransform.position.z < passed)
+            {
+                MonoBehaviourSingleton<PoolManager>.Instance.MoveObjectToPool(coinLink.name, coins[i]);
+                coins.RemoveAt(i);
+            }
+        }
         Transform place = pm.GetPositionForNearestBonus();
-        if (place != null)
+        if (place != null && place.gameObject.activeInHierarchy)
         {
             PoolableObject coin = MonoBehaviourSingleton<PoolManager>.Instance.GetObjectFromPool(coinLink.name, coinLink);
+            coin.CachedTransform.parent = place;
             coin.CachedTransform.position = place.position;
             coins.Add(coin);
         }

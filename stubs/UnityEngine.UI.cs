@@ -37,6 +37,9 @@ namespace UnityEngine.EventSystems
     /// <summary>The UI input system; disabling it blocks input.</summary>
     public class EventSystem : UIBehaviour
     {
+        public static EventSystem current { get; private set; }
+        private void OnEnable() => current = this;
+        private void OnDisable() => current = current == this ? null : current;
     }
 
     /// <summary>A pointer event: movement since the last event and position.</summary>
@@ -79,7 +82,7 @@ namespace UnityEngine.UI
     {
     }
 
-    /// <summary>A button; a tap invokes onClick while the button is active and enabled.</summary>
+    /// <summary>A button; a tap invokes onClick while the button is active and enabled and the event system is on.</summary>
     public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -94,7 +97,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (isActiveAndEnabled) m_OnClick.Invoke();
+            if (isActiveAndEnabled && EventSystem.current != null) m_OnClick.Invoke();
         }
     }
 

@@ -23,15 +23,19 @@ public class PlatformTests : GameTest
     }
 
     [Fact]
-    public void MovingPartSlidesItsFarPartToTheOtherSideOnLanding()
+    public void MovingPartSlidesItsFarPartToTheOtherSideOnLandingAndBringsTheNextMovingPartToItsSide()
     {
-        Platform p = Spawn("MovingPartChunk");
+        Platform next = Spawn("MovingPartChunk");
+        Platform p = PlatformManager.Instance.GeneratedPlatforms[^2];
         Transform far = p.CachedTransform.Find("rightPlatform");
         float x = far.position.x;
+        next.MainSide = x < 0f ? PlatformSides.Right : PlatformSides.Left;
         Put(p, "leftPlatform", -5f);
         Run(1.5f);
         Assert.Same(p, PlatformManager.Instance.CurrentPlatform);
         Assert.Equal(-x, far.position.x);
+        Assert.Equal(x, next.CachedTransform.Find("leftPlatform").position.x);
+        Assert.Equal(x, next.CachedTransform.Find("rightPlatform").position.x);
     }
 
     [Fact]

@@ -15,7 +15,7 @@ public class RunTests : GameTest
     [Fact]
     public void TapsJumpBetweenSidesLandingsScoreAMissFallsAWallKillsAndTheTopScoreIsKept()
     {
-        Random.InitState(1);
+        Random.InitState(3);
         StartGame();
         Tap("Main/playBtn");
         Assert.Equal(-2f, Jelly.x);
@@ -50,11 +50,25 @@ public class RunTests : GameTest
     [Fact]
     public void CoinsPickedUpInARunAreAddedAndKept()
     {
-        Random.InitState(1);
+        Random.InitState(3);
         StartGame();
         Tap("Main/playBtn");
-        PlayUntilScore(8);
+        int put = 0;
+        for (int score = 1; score <= 8; score++)
+        {
+            PlayUntilScore(score);
+            foreach (Platform platform in PlatformManager.Instance.GeneratedPlatforms)
+            {
+                foreach (Transform coin in platform.GetComponentsInChildren<Transform>().Where(t => t.name == "Coin"))
+                {
+                    Vector3 under = new Vector3(coin.position.x, -0.5f, coin.position.z);
+                    Assert.Contains(platform.Crafters, c => c.isActiveAndEnabled && c.GetComponent<BoxCollider>().bounds.Contains(under));
+                    put++;
+                }
+            }
+        }
         Assert.Equal(8, Player.Instance.CurrentScore);
+        Assert.InRange(put, 1, 16);
         int coins = PlayerPrefs.GetInt("Coins");
         Assert.InRange(coins, 1, 8);
         Character.Instance.Mesh.SetPosition(new Vector3(0f, 0f, Jelly.z));

@@ -28,11 +28,12 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void OptionsPopupNoAdsStaysUnpaidRestoreShowsItsMessageAndCloseClosesIt()
+    public void OptionsPopupIgnoresTapsWhileOpeningNoAdsStaysUnpaidRestoreShowsItsMessageAndCloseClosesIt()
     {
         StartGame();
         Tap("Main/charSelect");
-        Tap("CharSelect/options");
+        Tap("CharSelect/options", 0.1f);
+        Tap("Options/closeBtn");
         Assert.True(Shown("Options"));
 
         TextWriter console = Console.Out;
