@@ -103,6 +103,10 @@ public class DecorWalls : PoolableObject
     private void SoundManager_OnSoundOn(bool obj)
     {
         IsFxSourceEnabled = obj;
+        if (fxSource != null)
+        {
+            fxSource.enabled = obj;
+        }
     }
     #endregion
 

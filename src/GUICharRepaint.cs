@@ -634,10 +634,7 @@ public class GUICharRepaint : GUIScreen, IScrollHelper
         repaintCancel.FadeIn(true);
         repaintButton.FadeIn(true);
 		EnableOfferButton(false, true);
-        base.ForceShow(immediately, () =>
-                       {
-                
-            });
+        base.ForceShow(immediately, action);
         SelectedChar = (MonoBehaviourSingleton<GUIScreenManager>.Instance.GetScreenById(ScreenId.CharSelect) as GUICharacterSelectScreen).GetSelectedCharId();
         currentCoins.text = MonoBehaviourSingleton<BonusManager>.Instance.Coins.ToString();
         var pos = contentRect.anchoredPosition;

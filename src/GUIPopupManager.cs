@@ -126,7 +126,7 @@ public class GUIPopupManager : MonoBehaviourSingleton<GUIPopupManager>
     public void ShowPopupWithId(PopupId id)
     {
 
-        LeanTween.cancel(fade.gameObject);
+        LeanTween.cancel(fade.gameObject, true);
         GUIPopup popup = popups.Find(x => x.Id == id);
 
 
@@ -166,11 +166,15 @@ public class GUIPopupManager : MonoBehaviourSingleton<GUIPopupManager>
             if (CurrentPopup.Id == id)
             {
                 IsInTransition = true;
+                GUIPopup popup = CurrentPopup;
                 CurrentPopup.Hide(false, () =>
                 {
                     IsInTransition = false;
-                    CurrentPopup.gameObject.SetActive(false);
-                    CurrentPopup = null;
+                    popup.gameObject.SetActive(false);
+                    if (CurrentPopup == popup)
+                    {
+                        CurrentPopup = null;
+                    }
                 });
                 LeanTween.color(fade.rectTransform, new Color(fadeR, fadeG, fadeB, 0.0f), CurrentPopup.MaxTransitionTime).setOnComplete(() =>
                 {

@@ -195,6 +195,8 @@ public class GUIResultScreen : GUIScreen
                     {
                         LeanTween.move(SelectedConfig.childTrans, Vector3.up * 10f, MaxTransitionTime * .5f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
                         {
+                            if (selectedTexture != null)
+                                Destroy(selectedTexture);
                             selectedTexture = GetTexture2d(textures[ClickedIndex]);
                             string txt = "sharing".Translate();
                             txt = txt.Replace("XXXXXX", Player.Instance.CurrentScore.ToString());
@@ -514,7 +516,7 @@ public class GUIResultScreen : GUIScreen
             if (action != null)
                 action();
             SnapshotsConfigsStart();
-            LeanTween.scale(currentScore.rectTransform, Vector3.up * .3f, .3f).setEase(LeanTweenType.easeOutBack);
+            LeanTween.scale(currentScore.rectTransform, Vector3.one + Vector3.up * .3f, .3f).setEase(LeanTweenType.easeOutBack);
         });
         cancelBtn.gameObject.SetActive(false);
         base.Show(immediately, showAction);
@@ -542,13 +544,13 @@ public class GUIResultScreen : GUIScreen
     public override void Hide(bool immediately = false, Action action = null)
     {
         base.Hide(immediately, action);
-        ShowHidePromo(false);
-        ShowCurrentProposal(false, true);
-        playJJRoot.gameObject.SetActive(false);
         if (IsSharingDisplayed)
         {
             IsSharingDisplayed = !IsSharingDisplayed;
         }
+        ShowHidePromo(false);
+        ShowCurrentProposal(false, true);
+        playJJRoot.gameObject.SetActive(false);
         LeanTween.value(currentScore.gameObject, endSize, 0f, MaxTransitionTime * .65f)
             .setOnUpdate((float val) =>
             {
@@ -769,9 +771,11 @@ public class GUIResultScreen : GUIScreen
     public Texture2D GetTexture2d(RenderTexture rTex)
     {
         var tex = new Texture2D(rTex.width, rTex.height);
+        var previous = RenderTexture.active;
         RenderTexture.active = rTex;
         tex.ReadPixels(new Rect(0, 0, rTex.width, rTex.height), 0, 0);
         tex.Apply();
+        RenderTexture.active = previous;
         return tex;
     }
 

@@ -101,6 +101,7 @@ public class PlatformDropingFloor : Platform
 			if (obj.transform.position.z - range < MonoBehaviourSingleton<Character>.Instance.Mesh.CachedTransform.position.z)
 			{
 				obj.SetActive(false);
+				part.gameObject.SetActive(false);
 				
 				activated.Add(obj);
 

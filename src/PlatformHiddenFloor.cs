@@ -58,7 +58,7 @@ public class PlatformHiddenFloor : Platform
 
     public override void OnPlatformCreated()
     {
-        if (usedIndexes.Count <= step)
+        if (usedIndexes.Count < step)
         {
             GenerateSet();
         }

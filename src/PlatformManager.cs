@@ -330,7 +330,7 @@ public class PlatformManager : MonoBehaviourSingleton<PlatformManager> {
         for (int i = 0; i < chunks.Count; i++) {
             Chunk c = chunks[i];
 
-            if (c != LastChunk) {
+            if (c != LastChunk || chunks.Count == 1) {
                 allChunks.Add(c);
             }
         }

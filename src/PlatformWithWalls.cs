@@ -103,6 +103,8 @@ public class PlatformWithWalls : Platform
 
     private bool disableOnNextTween;
 
+    private int wallsToFinish;
+
     private bool disabled;
 
     private bool isStarted;
@@ -261,6 +263,7 @@ public class PlatformWithWalls : Platform
             Disabled = true;
             return;
         }
+        wallsToFinish = (leftWall != null ? 1 : 0) + (rightWall != null ? 1 : 0);
         if (leftWall != null)
         {
             LeanTween.cancel(leftWall.gameObject);
@@ -277,7 +280,10 @@ public class PlatformWithWalls : Platform
                     {
                         TweenZ(leftWall, -leftWall.CachedTransform.localPosition.z, leftWallTime, config.delay, () =>
                             {
-                                Tweens();
+                                if (--wallsToFinish == 0)
+                                {
+                                    Tweens();
+                                }
                             });
                     });
             }
@@ -288,7 +294,10 @@ public class PlatformWithWalls : Platform
                     {
                         TweenZ(rightWall, -rightWall.CachedTransform.localPosition.z, rightWallTime, config.delay, () =>
                             {
-                                Tweens();
+                                if (--wallsToFinish == 0)
+                                {
+                                    Tweens();
+                                }
                             });
                     });
             }
@@ -301,7 +310,10 @@ public class PlatformWithWalls : Platform
                     {
                         TweenX(leftWall, -leftWall.CachedTransform.localPosition.x, leftWallTime, config.delay, () =>
                             {
-                                Tweens();
+                                if (--wallsToFinish == 0)
+                                {
+                                    Tweens();
+                                }
                             });
                     });
             }
@@ -312,7 +324,10 @@ public class PlatformWithWalls : Platform
                     {
                         TweenX(rightWall, -rightWall.CachedTransform.localPosition.x, rightWallTime, config.delay, () =>
                             {
-                                Tweens();
+                                if (--wallsToFinish == 0)
+                                {
+                                    Tweens();
+                                }
                             });
                     });
             }

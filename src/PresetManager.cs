@@ -14,7 +14,7 @@ public class PresetManager : MonoBehaviourSingleton<PresetManager> {
 
     public PresetConfig PreviousConfig {
         get {
-            if (previousConfig == null) {
+            if (previousConfig == null && defaultIndex < configs.Count) {
                 return configs[defaultIndex];
             }
 
@@ -38,7 +38,7 @@ public class PresetManager : MonoBehaviourSingleton<PresetManager> {
         var pcList = new List<PresetConfig>();
 
         for (int i = 0; i < configs.Count; i++) {
-            if (PreviousConfig != configs[i])
+            if (PreviousConfig != configs[i] || configs.Count == 1)
                 pcList.Add(configs[i]);
         }
 

@@ -94,4 +94,12 @@ public class SnapshotManager : MonoBehaviourSingleton<SnapshotManager>
     {
         return tempTextures;
     }
+
+    void OnDestroy()
+    {
+        while (tempTextures.Count > 0)
+        {
+            RemoveSnapshotAtIndex(0);
+        }
+    }
 }

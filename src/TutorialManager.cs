@@ -74,14 +74,14 @@ public class TutorialManager : MonoBehaviourSingleton<TutorialManager>
 
                 if (holdTime)
                 {
-                    LeanTween.value(gameObject, 1f, 0f, slowTimer).setOnUpdate((float val) =>
+                    LeanTween.value(gameObject, Time.timeScale, 0f, slowTimer).setOnUpdate((float val) =>
                     {
                         Time.timeScale = val;
                     }).setIgnoreTimeScale(true);
                 }
                 else
                 {
-                    LeanTween.value(gameObject, 0f, 1f, releaseTime).setOnUpdate((float val) =>
+                    LeanTween.value(gameObject, Time.timeScale, 1f, releaseTime).setOnUpdate((float val) =>
                     {
                         Time.timeScale = val;
 

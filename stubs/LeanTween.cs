@@ -174,7 +174,21 @@ public class LeanTween : MonoBehaviour
 
     public static LTDescr delayedCall(float time, Action callback) => Add(null, time, () => r => { }).setOnComplete(callback);
 
-    public static void cancel(GameObject go) => tweens.ForEach(d => d.done |= ReferenceEquals(d.go, go));
+    /// <summary>Stops the tweens of the GameObject; with callOnComplete each one's onComplete runs.</summary>
+    public static void cancel(GameObject go, bool callOnComplete = false)
+    {
+        foreach (LTDescr d in tweens.ToArray())
+        {
+            if (!d.done && ReferenceEquals(d.go, go))
+            {
+                d.done = true;
+                if (callOnComplete)
+                {
+                    d.onComplete?.Invoke();
+                }
+            }
+        }
+    }
 
     public static void cancel(int id) => tweens.ForEach(d => d.done |= d.id == id);
 }
@@ -191,7 +205,8 @@ public class LTDescr
     private readonly Func<Action<float>> begin;
     private Action<float> apply;
     private Func<float, float> ease = t => t;
-    private Action onStart, onComplete;
+    internal Action onComplete;
+    private Action onStart;
     private Action<float> onUpdate;
     private int loop;
     private bool ignoreTimeScale, started;

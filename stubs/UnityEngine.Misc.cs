@@ -135,11 +135,18 @@ namespace UnityEngine
         public static Color fogColor { get; set; }
     }
 
+    /// <summary>A shader, found by name (placeholder).</summary>
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
     /// <summary>A material: a main colour and named colours.</summary>
     public class Material : Object
     {
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        public Material() { }
+        internal Material() { }
+        public Material(Shader shader) { }
         public Material(Material source) { colors = new Dictionary<string, Color>(source.colors); name = source.name; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string property, Color value) => colors[property] = value;
@@ -213,6 +220,8 @@ namespace UnityEngine
     /// <summary>A sound clip (placeholder).</summary>
     public sealed class AudioClip : Object
     {
+        private AudioClip() { }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name };
     }
 
     /// <summary>A sound source: keeps clip, volume and whether it plays.</summary>

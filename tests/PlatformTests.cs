@@ -86,6 +86,19 @@ public class PlatformTests : GameTest
         Assert.NotEqual(z, walls[0].CachedTransform.position.z);
         Assert.All(walls, w => Assert.True(w.GetComponentInChildren<BoxCollider>().bounds.max.y > 0f));
 
+        // Walls with different times each finish their moves: one at rest stands at an end of its way.
+        float[] last = walls.Select(w => w.CachedTransform.localPosition.z).ToArray();
+        for (int f = 0; f < 150; f++)
+        {
+            EngineLoop.Frame(Frame);
+            for (int i = 0; i < walls.Count; i++)
+            {
+                float wz = walls[i].CachedTransform.localPosition.z;
+                Assert.True(wz != last[i] || Mathf.Abs(Mathf.Abs(wz) - 3f) < 0.01f, "wall at rest at " + wz);
+                last[i] = wz;
+            }
+        }
+
         Put(p, "leftPlatform", -8.5f);
         Run(3f);
         z = walls[0].CachedTransform.position.z;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The result screen after runs: high score, proposals, replay, home and sharing.</summary>
@@ -39,6 +40,7 @@ public class ResultTests : GameTest
         Assert.True(best > 0);
         Assert.Equal("NEW HIGH SCORE", Label("Result/highScoreText"));
         Assert.Equal(best.ToString(), Label("Result/topScore"));
+        Assert.Equal(1f, Find<Text>("Result/currentScore").rectTransform.localScale.x);
         AssertProposal("unlockRoot");
 
         var preset = PresetManager.Instance.PreviousConfig;

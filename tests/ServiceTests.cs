@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,17 @@ public class ServiceTests : GameTest
         Tap("Options/closeBtn");
         Assert.False(Shown("Options"));
         Assert.True(Shown("CharSelect"));
+
+        // A popup shown while the options close stays shown, and the options still count as closed.
+        Tap("CharSelect/options");
+        Tap("Options/closeBtn", 0.1f);
+        GUIPopupManager.Instance.ShowPopupWithId(PopupId.Money);
+        Run(0.5f);
+        Assert.True(Shown("Money"));
+        Assert.False(Shown("Options"));
+        var boxes = (List<GUIBoxRaycaster>)typeof(GUICharacterSelectScreen).GetField("boxes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Find<GUICharacterSelectScreen>("CharSelect"));
+        Assert.NotEmpty(boxes);
+        Assert.All(boxes, b => Assert.True(b.gameObject.activeSelf));
     }
 
     [Fact]
