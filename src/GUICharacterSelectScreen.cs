@@ -102,13 +102,11 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 				isCurrentUnLocked = value;
 				for (int i = 0; i < hideOnUnlocked.Count; i++)
 				{
-					GameObject gameObject = hideOnUnlocked[i];
-					gameObject.SetActive(!isCurrentUnLocked);
+					hideOnUnlocked[i].SetActive(!isCurrentUnLocked);
 				}
-				for (int j = 0; j < hideOnLocked.Count; j++)
+				for (int i = 0; i < hideOnLocked.Count; i++)
 				{
-					GameObject gameObject2 = hideOnLocked[j];
-					gameObject2.SetActive(isCurrentUnLocked);
+					hideOnLocked[i].SetActive(isCurrentUnLocked);
 				}
 			}
 		}
@@ -235,21 +233,20 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		{
 			moveRoot.localPosition = new Vector3(x, 0f, 0f);
 		}
-		float num = 10f;
-		int index = 0;
-		int num2 = selectedIndex;
+		float shortDistance = 10f;
+		int newIndex = 0;
+		int oldIndex = selectedIndex;
 		for (int i = 0; i < transforms.Count; i++)
 		{
-			Transform transform = transforms[i];
-			float num3 = Vector3.Distance(transform.position, MainPos);
-			if (num3 < num)
+			float distance = Vector3.Distance(transforms[i].position, MainPos);
+			if (distance < shortDistance)
 			{
-				num = num3;
-				index = i;
+				shortDistance = distance;
+				newIndex = i;
 			}
 		}
-		NewCharSelected(index);
-		if (selectedIndex != num2)
+		NewCharSelected(newIndex);
+		if (selectedIndex != oldIndex)
 		{
 			MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSourcesTwo, "jellySelect", Vector3.zero);
 		}
@@ -260,8 +257,8 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		CanSwipe = false;
 		if (moveRoot != null)
 		{
-			contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
-			LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), 0.2f).setOnComplete(delegate
+			contentRect.anchoredPosition = new Vector2(-offset * selectedIndex * 100f, 0f);
+			LeanTween.move(moveRoot.gameObject, new Vector3(-offset * selectedIndex, 0f, 0f), 0.2f).setOnComplete(delegate
 			{
 				CanSwipe = true;
 				DragInProgress = false;
@@ -278,23 +275,21 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 
 	public JellyMesh CreateNewChar(CharId forceChar)
 	{
-		CharsWithId charsWithId = null;
-		charsWithId = ((forceChar != CharId.None) ? MonoBehaviourSingleton<CharacterManager>.Instance.GetForcedCharacter(forceChar) : MonoBehaviourSingleton<CharacterManager>.Instance.GetNewCharacter());
+		CharsWithId charsWithId = forceChar != CharId.None ? MonoBehaviourSingleton<CharacterManager>.Instance.GetForcedCharacter(forceChar) : MonoBehaviourSingleton<CharacterManager>.Instance.GetNewCharacter();
 		if (charsWithId != null)
 		{
 			MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId = charsWithId.charId;
-			Vector3 vector = Vector3.right * 3f + transforms[transforms.Count - 1].position;
-			vector.y = 6f;
-			GameObject gameObject = UnityEngine.Object.Instantiate(charsWithId.mesh.gameObject, vector, Quaternion.identity);
-			JellyMesh component = gameObject.GetComponent<JellyMesh>();
-			component.SetPosition(vector);
-			component.SetKinematic(false);
+			Vector3 pos = Vector3.right * offset + transforms[transforms.Count - 1].position;
+			pos.y = 6f;
+			JellyMesh jellyMesh = Instantiate(charsWithId.mesh.gameObject, pos, Quaternion.identity).GetComponent<JellyMesh>();
+			jellyMesh.SetPosition(pos);
+			jellyMesh.SetKinematic(false);
 			charsId.Add(charsWithId.charId);
-			transforms.Add(component.CentralPoint.CachedTransform);
-			SetParents(component);
-			SetBoxStats(charsWithId.charId, vector);
-			MonoBehaviourSingleton<BonusManager>.Instance.AddCoins((forceChar != CharId.None) ? 0 : (-MonoBehaviourSingleton<CharacterManager>.Instance.CharacterCost));
-			return component;
+			transforms.Add(jellyMesh.CentralPoint.CachedTransform);
+			SetParents(jellyMesh);
+			SetBoxStats(charsWithId.charId, pos);
+			MonoBehaviourSingleton<BonusManager>.Instance.AddCoins(forceChar != CharId.None ? 0 : -MonoBehaviourSingleton<CharacterManager>.Instance.CharacterCost);
+			return jellyMesh;
 		}
 		return null;
 	}
@@ -386,10 +381,10 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 	private void CheckNewJelly()
 	{
 		LeanTween.cancel(newJellyAvailable.gameObject);
-		CharacterManager instance = MonoBehaviourSingleton<CharacterManager>.Instance;
-		bool flag = MonoBehaviourSingleton<BonusManager>.Instance.Coins >= instance.CharacterCost && instance.UnlockedIds.Count < instance.GetAllCharacters().Count;
-		newJellyAvailable.gameObject.SetActive(flag);
-		if (flag)
+		CharacterManager cm = MonoBehaviourSingleton<CharacterManager>.Instance;
+		bool isNewJellyAvailable = MonoBehaviourSingleton<BonusManager>.Instance.Coins >= cm.CharacterCost && cm.UnlockedIds.Count < cm.GetAllCharacters().Count;
+		newJellyAvailable.gameObject.SetActive(isNewJellyAvailable);
+		if (isNewJellyAvailable)
 		{
 			newJellyAvailable.rectTransform.localScale = Vector3.one;
 			LeanTween.scale(newJellyAvailable.rectTransform, Vector3.one * 1.1f, 0.5f).setEase(LeanTweenType.easeInOutBounce).setLoopPingPong();
@@ -494,38 +489,36 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		moveRoot = new GameObject().transform;
 		moveRoot.position = Vector3.zero;
 		selectedIndex = 0;
-		int num = 0;
+		int placedAfterFirst = 0;
 		for (int i = 0; i < unlockedIds.Count; i++)
 		{
-			CharsWithId charsWithId = allCharacters.Find((CharsWithId x) => x.charId == unlockedIds[i]);
+			CharsWithId charsWithId = allCharacters.Find(x => x.charId == unlockedIds[i]);
 			if (charsWithId == null)
 			{
 				continue;
 			}
-			Vector3 pos = ((i == 0) ? MainPos : (Vector3.right * 3f * (float)(num + 1) + MainPos));
+			Vector3 pos = i == 0 ? MainPos : Vector3.right * offset * (placedAfterFirst + 1) + MainPos;
 			if (charsWithId.charId == MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId)
 			{
 				Transform pointParent = CachedCharacter.Mesh.PointParent;
 				JellyMesh mesh = CachedCharacter.Mesh;
-				Vector3 vector3 = (MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? pos : (Vector3.up * 15f));
-				GameObject gameObject = UnityEngine.Object.Instantiate(charsWithId.mesh.gameObject, vector3, Quaternion.identity);
-				CachedCharacter.Mesh = gameObject.GetComponent<JellyMesh>();
-				CachedCharacter.Mesh.SetPosition(vector3);
-				CachedCharacter.Mesh.SetKinematic(MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? false : true);
+				Vector3 startPos = MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? pos : Vector3.up * 15f;
+				CachedCharacter.Mesh = Instantiate(charsWithId.mesh.gameObject, startPos, Quaternion.identity).GetComponent<JellyMesh>();
+				CachedCharacter.Mesh.SetPosition(startPos);
+				CachedCharacter.Mesh.SetKinematic(!MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete);
 				CachedCharacter.Mesh.CachedRenderer.material = MonoBehaviourSingleton<RepaintManager>.Instance.GetMaterialForCharid(charsWithId.charId);
 				charsId.Add(charsWithId.charId);
 				transforms.Add(CachedCharacter.Mesh.CentralPoint.CachedTransform);
 				SetParents(CachedCharacter.Mesh);
 				SetBoxStats(charsWithId.charId, pos);
-				UnityEngine.Object.Destroy(mesh.gameObject);
-				UnityEngine.Object.Destroy(pointParent.gameObject);
+				Destroy(mesh.gameObject);
+				Destroy(pointParent.gameObject);
 			}
 			else
 			{
-				JellyMesh jellyMesh = UnityEngine.Object.Instantiate(charsWithId.mesh);
+				JellyMesh jellyMesh = Instantiate(charsWithId.mesh);
 				jellyMesh.CachedRenderer.material = MonoBehaviourSingleton<RepaintManager>.Instance.GetMaterialForCharid(charsWithId.charId);
-				Vector3 vector4 = pos;
-				jellyMesh.SetPosition(vector4);
+				jellyMesh.SetPosition(pos);
 				LeanTween.delayedCall(0.1f, delegate
 				{
 					jellyMesh.SetKinematic(true);
@@ -533,11 +526,11 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 				charsId.Add(charsWithId.charId);
 				transforms.Add(jellyMesh.CentralPoint.CachedTransform);
 				SetParents(jellyMesh);
-				SetBoxStats(charsWithId.charId, vector4);
+				SetBoxStats(charsWithId.charId, pos);
 			}
 			if (i > 0)
 			{
-				num++;
+				placedAfterFirst++;
 			}
 		}
 		contentRect.sizeDelta = new Vector2(sizePerUnit * (chars.Count - 1), 0f);
@@ -562,24 +555,23 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 	{
 		for (int i = 0; i < boxes.Count; i++)
 		{
-			GUIBoxRaycaster gUIBoxRaycaster = boxes[i];
-			MonoBehaviourSingleton<PoolManager>.Instance.MoveObjectToPool(charBoxLink.name, gUIBoxRaycaster);
+			MonoBehaviourSingleton<PoolManager>.Instance.MoveObjectToPool(charBoxLink.name, boxes[i]);
 		}
 		JellyMesh mesh = MonoBehaviourSingleton<Character>.Instance.Mesh;
-		for (int num = chars.Count - 1; num >= 0; num--)
+		for (int i = chars.Count - 1; i >= 0; i--)
 		{
-			float num2 = Vector3.Distance(chars[num].CentralPoint.CachedTransform.position, mesh.CentralPoint.CachedTransform.position);
-			if (num2 < 8f)
+			float distance = Vector3.Distance(chars[i].CentralPoint.CachedTransform.position, mesh.CentralPoint.CachedTransform.position);
+			if (distance < 8f)
 			{
-				ColorType colorTypeForCharId = MonoBehaviourSingleton<RepaintManager>.Instance.GetColorTypeForCharId(charsId[num]);
-				CachedCharacter.FXHelper.PlayDeathCollision(transforms[num].position, colorTypeForCharId);
+				ColorType colorType = MonoBehaviourSingleton<RepaintManager>.Instance.GetColorTypeForCharId(charsId[i]);
+				CachedCharacter.FXHelper.PlayDeathCollision(transforms[i].position, colorType);
 			}
-			UnityEngine.Object.Destroy(chars[num].gameObject);
+			Destroy(chars[i].gameObject);
 		}
 		UnparentPlatform();
 		if (moveRoot != null)
 		{
-			UnityEngine.Object.Destroy(moveRoot.gameObject);
+			Destroy(moveRoot.gameObject);
 		}
 		charsId.Clear();
 		chars.Clear();
@@ -598,14 +590,13 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		jellyMesh.PointParent.parent = null;
 		for (int i = 0; i < jellyMesh.ReferencePoints.Count; i++)
 		{
-			JellyMesh.ReferencePoint referencePoint = jellyMesh.ReferencePoints[i];
-			referencePoint.Body3D.interpolation = RigidbodyInterpolation.Interpolate;
+			jellyMesh.ReferencePoints[i].Body3D.interpolation = RigidbodyInterpolation.Interpolate;
 		}
 	}
 
 	private void ScrollToChar(CharId id, Action action, bool force = false, float time = 0.2f)
 	{
-		id = ((id != CharId.None) ? id : MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId);
+		id = id != CharId.None ? id : MonoBehaviourSingleton<CharacterManager>.Instance.CurrentCharId;
 		CanSwipe = false;
 		for (int i = 0; i < charsId.Count; i++)
 		{
@@ -617,10 +608,10 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		}
 		IsCurrentUnLocked = false;
 		SetKinematicCurrentChar(false);
-		contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
+		contentRect.anchoredPosition = new Vector2(-offset * selectedIndex * 100f, 0f);
 		if (force)
 		{
-			moveRoot.position = new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f);
+			moveRoot.position = new Vector3(-offset * selectedIndex, 0f, 0f);
 			CanSwipe = true;
 			if (action != null)
 			{
@@ -628,8 +619,7 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 			}
 			return;
 		}
-		LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), time);
-		lTDescr.setOnComplete(delegate
+		LeanTween.move(moveRoot.gameObject, new Vector3(-offset * selectedIndex, 0f, 0f), time).setOnComplete(delegate
 		{
 			MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(MonoBehaviourSingleton<GUIScreenManager>.Instance.SoundSourcesTwo, "jellySelect", Vector3.zero);
 			CanSwipe = true;
@@ -653,9 +643,8 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		CanSwipe = false;
 		selectedIndex = charsId.Count;
 		contentRect.sizeDelta = new Vector2(sizePerUnit * chars.Count, 0f);
-		contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
-		LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), time);
-		lTDescr.setOnComplete(delegate
+		contentRect.anchoredPosition = new Vector2(-offset * selectedIndex * 100f, 0f);
+		LeanTween.move(moveRoot.gameObject, new Vector3(-offset * selectedIndex, 0f, 0f), time).setOnComplete(delegate
 		{
 			CanSwipe = true;
 			if (action != null)
@@ -665,9 +654,9 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		});
 	}
 
-	private void GUIScreenManager_OnForceScreenChanged(ScreenId arg1, ScreenId arg2)
+	private void GUIScreenManager_OnForceScreenChanged(ScreenId previous, ScreenId next)
 	{
-		if (arg1 != ScreenId.CharUnlock)
+		if (previous != ScreenId.CharUnlock)
 		{
 			return;
 		}
@@ -676,9 +665,8 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 		{
 			CanSwipe = false;
 			selectedIndex = charsId.Count - 1;
-			contentRect.anchoredPosition = new Vector2((0f - offset) * (float)selectedIndex * 100f, 0f);
-			LTDescr lTDescr = LeanTween.move(moveRoot.gameObject, new Vector3((0f - offset) * (float)selectedIndex, 0f, 0f), 0.5f);
-			lTDescr.setOnComplete(delegate
+			contentRect.anchoredPosition = new Vector2(-offset * selectedIndex * 100f, 0f);
+			LeanTween.move(moveRoot.gameObject, new Vector3(-offset * selectedIndex, 0f, 0f), 0.5f).setOnComplete(delegate
 			{
 				CanSwipe = true;
 			}).setEase(LeanTweenType.easeOutBack);
@@ -693,11 +681,11 @@ public class GUICharacterSelectScreen : GUIScreen, IScrollHelper
 	private void SetBoxStats(CharId id, Vector3 pos)
 	{
 		pos.y = 3.5f;
-		GUIBoxRaycaster gUIBoxRaycaster = MonoBehaviourSingleton<PoolManager>.Instance.GetObjectFromPool(charBoxLink.name, charBoxLink) as GUIBoxRaycaster;
-		gUIBoxRaycaster.CachedTransform.position = pos;
-		gUIBoxRaycaster.CachedTransform.parent = moveRoot;
-		gUIBoxRaycaster.ConnectedCharId = id;
-		boxes.Add(gUIBoxRaycaster);
+		GUIBoxRaycaster box = MonoBehaviourSingleton<PoolManager>.Instance.GetObjectFromPool(charBoxLink.name, charBoxLink) as GUIBoxRaycaster;
+		box.CachedTransform.position = pos;
+		box.CachedTransform.parent = moveRoot;
+		box.ConnectedCharId = id;
+		boxes.Add(box);
 	}
 
 	private void SetParents(JellyMesh mesh)
