@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 public class GUICharUnlockScreen : GUIScreen
 {
@@ -90,17 +89,17 @@ public class GUICharUnlockScreen : GUIScreen
 	{
 		get
 		{
-			List<CharId> list = new List<CharId>();
+			List<CharId> boughtIds = new List<CharId>();
 			List<CharId> unlockedIds = MonoBehaviourSingleton<CharacterManager>.Instance.UnlockedIds;
 			for (int i = 0; i < unlockedIds.Count; i++)
 			{
-				CharId item = unlockedIds[i];
-				if (!list.Contains(item) && item != CharacterManager.FacebookChar && item != CharacterManager.TwitterChar)
+				CharId id = unlockedIds[i];
+				if (!boughtIds.Contains(id) && id != CharacterManager.FacebookChar && id != CharacterManager.TwitterChar)
 				{
-					list.Add(item);
+					boughtIds.Add(id);
 				}
 			}
-			return MonoBehaviourSingleton<CharacterManager>.Instance.GetAllCharacters().Count - 2 <= list.Count;
+			return MonoBehaviourSingleton<CharacterManager>.Instance.GetAllCharacters().Count - 2 <= boughtIds.Count;
 		}
 	}
 
@@ -189,12 +188,12 @@ public class GUICharUnlockScreen : GUIScreen
 
 	private Vector3 TentacleOpened(int index)
 	{
-		return Vector3.up * (float)index * 120f + Vector3.right * 10f;
+		return Vector3.up * index * 120f + Vector3.right * 10f;
 	}
 
 	private Vector3 TentacleClosed(int index)
 	{
-		return Vector3.up * (float)index * 120f + Vector3.left * 10f;
+		return Vector3.up * index * 120f + Vector3.left * 10f;
 	}
 
 	private IEnumerator HideMoneyRoot()
@@ -272,17 +271,16 @@ public class GUICharUnlockScreen : GUIScreen
 		{
 			EnableRotateSound(false);
 			CancelTweens();
-			for (int j = 0; j < crane.parts.Count; j++)
+			for (int i = 0; i < crane.parts.Count; i++)
 			{
-				LeanTween.rotateLocal(crane.parts[j].gameObject, TentacleOpened(j), 0.15f);
+				LeanTween.rotateLocal(crane.parts[i].gameObject, TentacleOpened(i), 0.15f);
 			}
 			LeanTween.delayedCall(0.15f, delegate
 			{
 				zagotovka.PointParent.parent = null;
-				for (int k = 0; k < zagotovka.ReferencePoints.Count; k++)
+				for (int i = 0; i < zagotovka.ReferencePoints.Count; i++)
 				{
-					JellyMesh.ReferencePoint referencePoint = zagotovka.ReferencePoints[k];
-					referencePoint.Body3D.isKinematic = false;
+					zagotovka.ReferencePoints[i].Body3D.isKinematic = false;
 				}
 				MonoBehaviourSingleton<RepaintManager>.Instance.CurrentCharColor = ColorType.Amber;
 				ParticlesHelper splash = MonoBehaviourSingleton<Character>.Instance.FXHelper.PlayCraftSplash(Vector3.up * 5.9f);
@@ -307,7 +305,7 @@ public class GUICharUnlockScreen : GUIScreen
 							LeanTween.delayedCall(0.3f, delegate
 							{
 								GUICharacterSelectScreen characterSelectScreen = MonoBehaviourSingleton<GUIScreenManager>.Instance.GetScreenById(ScreenId.CharSelect) as GUICharacterSelectScreen;
-								JellyMesh jelly = (!MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete) ? MonoBehaviourSingleton<Character>.Instance.Mesh : characterSelectScreen.CreateNewChar(forceCharCreate);
+								JellyMesh jelly = !MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete ? MonoBehaviourSingleton<Character>.Instance.Mesh : characterSelectScreen.CreateNewChar(forceCharCreate);
 								splash.CachedTransform.parent = jelly.PointParent;
 								if (!MonoBehaviourSingleton<TutorialManager>.Instance.IsFirstLaunchComplete)
 								{
@@ -321,8 +319,8 @@ public class GUICharUnlockScreen : GUIScreen
 								}
 								LeanTween.delayedCall(0.3f, delegate
 								{
-									ParticlesHelper particlesHelper = MonoBehaviourSingleton<Character>.Instance.FXHelper.PlayMenuLandFx(Vector3.up * 2.95f);
-									particlesHelper.CachedTransform.parent = jelly.PointParent;
+									ParticlesHelper landFx = MonoBehaviourSingleton<Character>.Instance.FXHelper.PlayMenuLandFx(Vector3.up * 2.95f);
+									landFx.CachedTransform.parent = jelly.PointParent;
 								});
 								LeanTween.delayedCall(0.5f, delegate
 								{
@@ -352,8 +350,7 @@ public class GUICharUnlockScreen : GUIScreen
 
 	private void SetJellyToRightPosition(JellyMesh jelly)
 	{
-		Vector3 vector = Vector3.up * 6f;
-		jelly.SetPosition(vector, true);
+		jelly.SetPosition(Vector3.up * 6f, true);
 		jelly.SetKinematic(false, false);
 	}
 
@@ -364,9 +361,9 @@ public class GUICharUnlockScreen : GUIScreen
 		{
 			LeanTween.cancel(crane.parts[i].gameObject);
 		}
-		for (int j = 0; j < machine.allParts.Count; j++)
+		for (int i = 0; i < machine.allParts.Count; i++)
 		{
-			LeanTween.cancel(machine.allParts[j]);
+			LeanTween.cancel(machine.allParts[i]);
 		}
 	}
 
@@ -400,8 +397,8 @@ public class GUICharUnlockScreen : GUIScreen
 	{
 		if (zagotovka != null)
 		{
-			Object.Destroy(zagotovka.PointParent.gameObject);
-			Object.Destroy(zagotovka.gameObject);
+			Destroy(zagotovka.PointParent.gameObject);
+			Destroy(zagotovka.gameObject);
 		}
 	}
 
@@ -416,17 +413,16 @@ public class GUICharUnlockScreen : GUIScreen
 		{
 			LeanTween.rotateLocal(crane.parts[i].gameObject, TentacleClosed(i), 0.15f);
 		}
-		for (int j = 0; j < crane.pipkas.Count; j++)
+		for (int i = 0; i < crane.pipkas.Count; i++)
 		{
-			crane.pipkas[j].sharedMaterial = DefaultMaterial;
+			crane.pipkas[i].sharedMaterial = DefaultMaterial;
 		}
-		zagotovka = Object.Instantiate(zagotovkaLink);
+		zagotovka = Instantiate(zagotovkaLink);
 		zagotovka.CachedTransform.position = crane.crane.position + Vector3.up * 0.21f;
 		zagotovka.PointParent.parent = crane.crane;
-		for (int k = 0; k < zagotovka.ReferencePoints.Count; k++)
+		for (int i = 0; i < zagotovka.ReferencePoints.Count; i++)
 		{
-			JellyMesh.ReferencePoint referencePoint = zagotovka.ReferencePoints[k];
-			referencePoint.Body3D.isKinematic = true;
+			zagotovka.ReferencePoints[i].Body3D.isKinematic = true;
 		}
 		zagotovka.SetPosition(crane.crane.position + Vector3.up * 0.21f, true);
 		LeanTween.moveY(crane.crane.gameObject, 7.5f, 0.8f).setEase(LeanTweenType.easeOutBack).setOnComplete(delegate
@@ -493,7 +489,7 @@ public class GUICharUnlockScreen : GUIScreen
 		bool allCharsBought = IsAllCharsBought;
 		unlockRoot.gameObject.SetActive(!IsAllCharsBought);
 		comingSoonRoot.gameObject.SetActive(IsAllCharsBought);
-		Action action2 = delegate
+		Action onShown = delegate
 		{
 			if (allCharsBought)
 			{
@@ -508,7 +504,7 @@ public class GUICharUnlockScreen : GUIScreen
 				EnableOfferButton(true, false);
 			}
 		};
-		base.ForceShow(immediately, action2);
+		base.ForceShow(immediately, onShown);
 		IsCharBought = false;
 		isUnlockInProgress = false;
 		SetCoins();
