@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,7 +11,7 @@ public static class Program
 {
     private const float Frame = 1f / 60f;
     private static Transform canvas;
-    private static System.Collections.Generic.HashSet<string> shown = new System.Collections.Generic.HashSet<string>();
+    private static HashSet<string> shown = new HashSet<string>();
 
     public static void Main()
     {

@@ -67,13 +67,11 @@ public class GUICharRepaint : GUIScreen, IScrollHelper
 				isCurrentUnLocked = value;
 				for (int i = 0; i < hideOnUnlocked.Count; i++)
 				{
-					GameObject go = hideOnUnlocked [i];
-					go.SetActive(!isCurrentUnLocked);
+					hideOnUnlocked[i].SetActive(!isCurrentUnLocked);
 				}
 				for (int i = 0; i < hideOnLocked.Count; i++)
 				{
-					GameObject go = hideOnLocked [i];
-					go.SetActive(isCurrentUnLocked);
+					hideOnLocked[i].SetActive(isCurrentUnLocked);
 				}
 			}
 		}
@@ -312,7 +310,7 @@ public class GUICharRepaint : GUIScreen, IScrollHelper
                 continue;
             }
             var b = MonoBehaviourSingleton<PoolManager>.Instance.GetObjectFromPool(banka.name, banka) as BankaPoolHelper;
-            b.CachedTransform.position = Root.localPosition + Vector3.right * 3 * j + MainPos;
+            b.CachedTransform.position = Root.localPosition + Vector3.right * offset * j + MainPos;
             var mats = b.Render.sharedMaterials;
             mats[0] = color.mat;
             b.Render.sharedMaterials = mats;

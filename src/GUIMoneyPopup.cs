@@ -47,7 +47,7 @@ public class GUIMoneyPopup : GUIPopup
             LeanTween.scale(root, Vector3.one, 0.3f).setEase(LeanTweenType.easeOutBack).setOnComplete(() =>
                 {
                     StopCoroutine("ChangeCoins");
-                    StartCoroutine("ChangeCoins", new Vector2((float)(GiveMoneyCount + StartMoney), (float)(StartMoney)));
+                    StartCoroutine("ChangeCoins", new Vector2(GiveMoneyCount + StartMoney, StartMoney));
                 });
         };
         base.Show(immediately, act);

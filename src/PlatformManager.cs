@@ -170,12 +170,11 @@ public class PlatformManager : MonoBehaviourSingleton<PlatformManager> {
 
         for (int i = 0; i < c.Platforms.Count; i++) {
             Platform p = c.Platforms[i];
-            int p_index = i;
 
             if (generatedPlatforms.Count < 3 || !Application.isPlaying) {
-                GeneratePlatform(p, mirrored, c.name + "_" + p_index);
+                GeneratePlatform(p, mirrored, c.name + "_" + i);
             } else {
-                spawnConfigs.Enqueue(new PlatformsSpawnConfig(p, mirrored, c.name + "_" + p_index));
+                spawnConfigs.Enqueue(new PlatformsSpawnConfig(p, mirrored, c.name + "_" + i));
             }
         }
 

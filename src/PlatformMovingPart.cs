@@ -34,7 +34,7 @@ public class PlatformMovingPart : Platform
             currentSide = value;
             if (currentSide == PlatformSides.Random)
             {
-                bool rand = (UnityEngine.Random.Range(0, 100) < 50) ? true : false;
+                bool rand = UnityEngine.Random.Range(0, 100) < 50;
                 currentSide = rand ? PlatformSides.Right : PlatformSides.Left;
             }
 
@@ -74,7 +74,7 @@ public class PlatformMovingPart : Platform
                     Platform p = PlatformManager.Instance.GetPlatformAfterThis(this);
                     if (p != null && p is PlatformMovingPart)
                     {
-                        ((p as PlatformMovingPart)).MovePlatformToSide(listeners[1].CachedTransform.position.x < 0 ? PlatformSides.Left : PlatformSides.Right);
+                        (p as PlatformMovingPart).MovePlatformToSide(listeners[1].CachedTransform.position.x < 0 ? PlatformSides.Left : PlatformSides.Right);
                     }
                 }).setOnUpdate(RecalculateBounds).setEase(LeanTweenType.easeInOutQuad);
         }
