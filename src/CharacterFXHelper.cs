@@ -79,9 +79,9 @@ public class CharacterFXHelper : MonoBehaviour
         GUIScreenManager.OnScreenWillBeShown -= GUIScreenManager_OnScreenWillBeShown;
     }
 
-    private void GUIScreenManager_OnScreenWillBeShown(ScreenId arg1, ScreenId arg2)
+    private void GUIScreenManager_OnScreenWillBeShown(ScreenId previous, ScreenId next)
     {
-        if (arg2 == ScreenId.CharSelect)
+        if (next == ScreenId.CharSelect)
         {
             for (int i = 0; i < Trails.Length; i++)
             {

@@ -126,12 +126,12 @@ public class DecorWalls : PoolableObject
     {
         base.CreateFromPool();
 
-        Do();
+        RandomizeDecor();
     }
     #endregion
 
     #region SelfMade
-    private void Do()
+    private void RandomizeDecor()
     {
         var rand = Random.Range(0, 100f);
 

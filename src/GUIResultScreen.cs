@@ -798,9 +798,9 @@ public class GUIResultScreen : GUIScreen
     {
         LeanTween.cancel(newJellyAvailable.gameObject);
         var cm = CharacterManager.Instance;
-        var _bool = BonusManager.Instance.Coins >= cm.CharacterCost && cm.UnlockedIds.Count < cm.GetAllCharacters().Count;
-        newJellyAvailable.gameObject.SetActive(_bool);
-        if (_bool)
+        var isNewJellyAvailable = BonusManager.Instance.Coins >= cm.CharacterCost && cm.UnlockedIds.Count < cm.GetAllCharacters().Count;
+        newJellyAvailable.gameObject.SetActive(isNewJellyAvailable);
+        if (isNewJellyAvailable)
         {
             newJellyAvailable.rectTransform.localScale = Vector3.one;
             LeanTween.scale(newJellyAvailable.rectTransform, Vector3.one * 1.1f, .5f).setEase(LeanTweenType.easeInQuad).setLoopPingPong();

@@ -185,16 +185,16 @@ public class PlatformWithWalls : Platform
         base.OnDeletePlatform();
         StopCoroutine("Delay");
         MoveMonolithDown(false, true);
-        MonolithPoolHelper info = CachedPool.MonolithLink;
+        MonolithPoolHelper link = CachedPool.MonolithLink;
         if (leftWall != null)
         {
             LeanTween.cancel(leftWall.gameObject);
-            CachedPool.MoveObjectToPool(info.name, leftWall);
+            CachedPool.MoveObjectToPool(link.name, leftWall);
         }
         if (rightWall != null)
         {
             LeanTween.cancel(rightWall.gameObject);
-            CachedPool.MoveObjectToPool(info.name, rightWall);
+            CachedPool.MoveObjectToPool(link.name, rightWall);
         }
     }
 
@@ -203,16 +203,16 @@ public class PlatformWithWalls : Platform
         base.OnPlatformCreated();
         if (Application.isPlaying)
         {
-            MonolithPoolHelper info = CachedPool.MonolithLink;
+            MonolithPoolHelper link = CachedPool.MonolithLink;
             if (leftPos != null)
             {
-                leftWall = CachedPool.GetObjectFromPool(info.name,info) as MonolithPoolHelper;
+                leftWall = CachedPool.GetObjectFromPool(link.name,link) as MonolithPoolHelper;
                 leftWall.CachedTransform.parent = leftPos.parent;
                 leftWall.CachedTransform.localPosition = leftPos.localPosition;
             }
             if (rightPos != null)
             {
-                rightWall = CachedPool.GetObjectFromPool(info.name,info) as MonolithPoolHelper;
+                rightWall = CachedPool.GetObjectFromPool(link.name,link) as MonolithPoolHelper;
                 rightWall.CachedTransform.parent = rightPos.parent;
                 rightWall.CachedTransform.localPosition = rightPos.localPosition;
             }

@@ -31,12 +31,12 @@ public class UIElementsFading : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the graphics, half transparent when <paramref name="second"/> is true.
+    /// Shows the graphics, half transparent when <paramref name="dimmed"/> is true.
     /// </summary>
-    public void FadeOut(bool immediately = false, bool second = false)
+    public void FadeOut(bool immediately = false, bool dimmed = false)
     {
         isFaded = false;
-        FadeTo(second ? DIMMED_ALPHA : 1f, immediately);
+        FadeTo(dimmed ? DIMMED_ALPHA : 1f, immediately);
     }
 
     private void FadeTo(float target, bool immediately)
